@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Quaretix.Installer.Extensions;
+using JetBrains.Annotations;
+
+namespace Quaretix.Installer.Utils
+{
+  static class AppDomainCallbacks
+  {
+    /// <summary>
+    /// Assembly resolve. Inspired by
+    /// https://support.microsoft.com/cs-cz/help/837908/how-to-debug-a-.net-framework-assemblyresolve-event-handler
+    /// </summary>
+    [CanBeNull]
+    public static Assembly CurrentDomainOnAssemblyResolve(object sender, [NotNull] ResolveEventArgs args)
+    {
+      // The simple assembly name is the part before the first comma of the full display name, and
+      // the file name is that plus ".dll".
+      String coreAssemblyFilename = args.Name.Split(',')[0] + ".dll";
+
+      // do not load it again
+      if (coreAssemblyFilename.EndsWith(".resources.dll", StringComparison.InvariantCultureIgnoreCase) ||
+          coreAssemblyFilename.Equals("PresentationUI.Aero2.dll", StringComparison.InvariantCultureIgnoreCase) ||
+          coreAssemblyFilename.Equals("Quaretix.Installer.Core.XmlSerializers.dll", StringComparison.InvariantCultureIgnoreCase))
+      {
+        return null;
+      }
+
+      String coreAssemblyPath = CoreHelpers.GetCoreAssemblyPath();
+      if (String.IsNullOrEmpty(coreAssemblyPath))
+      {
+        Logger.Log($"Assembly resolve {coreAssemblyFilename}: SKIP", "GUII", Logger.Level.Info, false, false, null, 1u);
+        return null;
+      }
+
+      String targetDirectoryName = Path.GetDirectoryName(coreAssemblyPath);
+      if (String.IsNullOrEmpty(targetDirectoryName))
+      {
+        Logger.Log($"Assembly resolve {coreAssemblyFilename}: Core directory is null", "GUII", Logger.Level.Info, false, false, null, 1u);
+        return null;
+      }
+
+      // Dependencies are looked up only in the directory of the core assembly.
+      string foundAssemblyFileName = Path.Combine(targetDirectoryName, coreAssemblyFilename);
+      if (!File.Exists(foundAssemblyFileName))
+      {
+        Logger.Log($"Assembly resolve {coreAssemblyFilename}: NOT FOUND {foundAssemblyFileName}", "GUII", Logger.Level.Error, true, false, null, 1u);
+        return null;
+      }
+
+      try
+      {
+        Logger.Log($"Assembly resolve {coreAssemblyFilename}: {foundAssemblyFileName}", "GUII", Logger.Level.Info, false, false, null, 1u);
+        return RetryLoad(foundAssemblyFileName);
+      }
+      catch (Exception exception)
+      {
+        Logger.Log(new Exception($"Assembly resolve {coreAssemblyFilename}: {exception}"), "GUII", false, false, null, 1u);
+        return null;
+      }
+    }
+
+    [CanBeNull]
+    private static Assembly RetryLoad(string assemblyPath)
+    {
+      Exception exception = null;
+
+      const uint RetryCount = 3;
+
+      // There are three attempts with a one-second pause between them, and the last exception is
+      // rethrown if all three fail.
+      for (int i = 0; i < RetryCount; i++)
+      {
+        try
+        {
+          return Assembly.LoadFrom(assemblyPath);
+        }
+        catch (Exception ex)
+        {
+          exception = ex;
+        }
+
+        if (i + 1 < RetryCount)
+        {
+          Thread.Sleep(1000);
+        }
+      }
+
+      if (exception != null)
+      {
+        throw exception;
+      }
+
+      return null;
+    }
+  }
+}
