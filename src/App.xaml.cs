@@ -412,7 +412,7 @@ namespace Quaretix.Installer
     private void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
     {
       e.Exception.Log();
-      BasePage.ShowErrorPage(Errors.UnhandledException, stackTrace: e.Exception.ToString());
+      BasePage.ShowErrorPage(Errors.UnhandledException, description: e.Exception.ToString());
 
       // Marking the exception handled keeps the application alive so the error page stays visible.
       e.Handled = true;

@@ -137,8 +137,8 @@ namespace Quaretix.Installer
                         Logger.Log($"{dll} exists: {exists}", level: exists ? Logger.Level.Info : Logger.Level.Error);
                         if (exists)
                         {
-                            Logger.Log("Length: " + new FileInfo(path).Length, indentOffset: 1);
-                            Logger.Log("Version " + FileVersionInfo.GetVersionInfo(path).FileVersion, indentOffset: 1);
+                            Logger.Log("Length: " + new FileInfo(path).Length, indentLevel: 1);
+                            Logger.Log("Version " + FileVersionInfo.GetVersionInfo(path).FileVersion, indentLevel: 1);
                         }
                     }
                     catch (Exception e2)

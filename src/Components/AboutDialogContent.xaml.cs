@@ -65,7 +65,7 @@ namespace Quaretix.Installer.Components
                                 {
                                     // Deletion failures are only logged, so a leftover temp file
                                     // never shows an error.
-                                    e1.Log(showing: false);
+                                    e1.Log();
                                 }
                             };
                         }
@@ -74,7 +74,7 @@ namespace Quaretix.Installer.Components
                     {
                         // Any failure writing or launching is logged without showing a message to
                         // the user.
-                        e.Log(showing: false);
+                        e.Log();
                     }
                 }
             }

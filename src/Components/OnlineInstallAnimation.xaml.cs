@@ -13,6 +13,7 @@ using Quaretix.Installer.Extensions;
 using Quaretix.Installer.UI.Utils;
 using Quaretix.Installer.Utils;
 using Quaretix.Installer.Shared.V1;
+using Quaretix.Installer.Shared.V1.Extensions;
 using EventManager=System.Windows.EventManager;
 
 namespace Quaretix.Installer.Components
@@ -58,10 +59,13 @@ namespace Quaretix.Installer.Components
         [CanBeNull]
         public Func<SlidesDefinition> GetSlidesFunc { get; set; }
 
+        private Storyboard StartStoryboard => (Storyboard)Resources["StartStoryboard"];
+        private Storyboard ResetStoryboard => (Storyboard)Resources["ResetStoryboard"];
+
         public OnlineInstallAnimation()
         {
             InitializeComponent();
-            Localization.UiCultureChanged += LocalizationOnUiCultureChanged;
+            UI.Utils.Localization.UiCultureChanged += LocalizationOnUiCultureChanged;
         }
 
         /// <summary>
@@ -76,7 +80,7 @@ namespace Quaretix.Installer.Components
                 IsBackground = true
             };
 
-            _worker.Start(Localization.GetLanguage());
+            _worker.Start(UI.Utils.Localization.GetLanguage());
         }
 
 

@@ -84,9 +84,9 @@ namespace Quaretix.Installer.Pages
 			{
 				ShowErrorPage(e.Result, null, null, args =>
 				{
-					if (args.Button == ErrorPageBase.Button.Back)
+					if (args.Button == ErrorPageBase.ErrorPageButtons.Continue)
 					{
-						// Back on the error page skips two pages of history, falling back to the
+						// Continue on the error page skips two pages of history, falling back to the
 						// start page when there is none.
 						PageNavigationPage? previousPage = PreviousPage(2);
 						if (previousPage != null)

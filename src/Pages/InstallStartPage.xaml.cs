@@ -40,11 +40,11 @@ namespace Quaretix.Installer.Pages
                             Globals.InstallerAction = InstallerAction.Install;
                             Navigate(PageNavigationPage.Install);
                         }
-                    }, Resources.ReinstallForOtherUsersTitleString, Resources.ReinstallForOtherUsersString,
+                    }, Localization.Resources.ReinstallForOtherUsersTitleString, Localization.Resources.ReinstallForOtherUsersString,
                     DialogIcon.Information, DialogButton.YesNo, new Dialog.Captions()
                     {
-                        Yes = Resources.IAcknowledgeString,
-                        No = Resources.BackString
+                        Yes = Localization.Resources.IAcknowledgeString,
+                        No = Localization.Resources.BackString
                     });
             }
             else

@@ -56,13 +56,13 @@ namespace Quaretix.Installer.Pages
 
         private void InstanceOnOnUninstallCompletedEvent(object sender, OperationEventArgs e)
         {
-            // On failure, pressing Ok returns to the uninstall settings page; other buttons leave
+            // On failure, pressing Continue returns to the uninstall settings page; other buttons leave
             // navigation to the error page.
             if (e.Result != Errors.OK)
             {
                 ShowErrorPage(e.Result, null, null, args =>
                 {
-                    if (args.Button == ErrorMessageBoxButton.Ok)
+                    if (args.Button == ErrorPageBase.ErrorPageButtons.Continue)
                     {
                         Navigate(PageNavigationPage.UninstallSettings);
                     }
@@ -84,7 +84,7 @@ namespace Quaretix.Installer.Pages
                 {
                     // The localized format string is cached in Tag on first use; a null resource
                     // becomes an empty format.
-                    UninstallProgressText.Tag = Resources.UninstallProgressString.GetValue() ?? "";
+                    UninstallProgressText.Tag = Localization.Resources.UninstallProgressString.GetValue() ?? "";
                 }
 
                 // The format receives the animated value truncated to an int, for example 42.7

@@ -107,7 +107,7 @@ namespace Quaretix.Installer.Utils
 
                 if (TmpInstance == null)
                 {
-                    Logger.Log($"Core assembly: Creating instance returns NULL", Logger.Level.Error);
+                    Logger.Log($"Core assembly: Creating instance returns NULL", level: Logger.Level.Error);
                     return Errors.CannotLoadCore;
                 }
 
@@ -342,7 +342,7 @@ namespace Quaretix.Installer.Utils
                     }
 
                     Logger.Log($"UAC: {(UacElevated ? "Elevated" : "Not elevated")}",
-                        UacElevated ? Logger.Level.Warning : Logger.Level.Info);
+                        level: UacElevated ? Logger.Level.Warning : Logger.Level.Info);
 
                     try
                     {

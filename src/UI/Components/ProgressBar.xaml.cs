@@ -33,7 +33,7 @@ namespace Quaretix.Installer.UI.Components {
                 // instead of continuing the old ones.
                 bar.BeginAnimation(FrameworkElement.MarginProperty, null);
 
-                var animation = new ThicknessAnimation {
+                var animation = new Utils.Animations.ThicknessAnimation {
                     From = new Thickness(-width - scaleSpace, 0, 0, 0),
                     To = new Thickness(canvas.ActualWidth + scaleSpace, 0, 0, 0),
                     Duration = new Duration(new TimeSpan(0, 0, 1)), 

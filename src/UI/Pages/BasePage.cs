@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using JetBrains.Annotations;
 using Quaretix.Installer.UI.Components;
-using Quaretix.Installer.UI.Components.Dialog;
+using static Quaretix.Installer.UI.Components.Dialog;
 using Quaretix.Installer.UI.Utils.DotNet35;
 using Quaretix.Installer.Utils;
 
@@ -359,8 +359,7 @@ namespace Quaretix.Installer.UI.Pages
 
             if (Keyboard.IsKeyDown(Key.LeftShift) && Keyboard.IsKeyDown(Key.S))
             {
-                // A value outside the defined pages matches nothing, so Navigate hides any open
-                // popup and then stops without changing pages.
+                // -1 is PageNavigationPage.Invalid, the page selector's.
                 Navigate((PageNavigationPage) (-1));
             }
         }

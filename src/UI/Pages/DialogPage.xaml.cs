@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Quaretix.Installer.UI.Components;
-using Quaretix.Installer.UI.Components.Dialog;
+using static Quaretix.Installer.UI.Components.Dialog;
 using Quaretix.Installer.UI.Utils;
 
 namespace Quaretix.Installer.UI.Pages

@@ -115,14 +115,14 @@ namespace Quaretix.Installer.UI.Pages
 			_callback = callback;
 			FatalError = overrideFatal ?? Errors.IsFatal(error);
 
-			ErrorNumber.Text = string.Format(Resources.ErrorHeaderString, (int)error);
-			ErrorDescription.Text = Resources.Get<string>($"Err_{error}String");
-			ErrorDetails.Text = Resources.Get<string>($"Err_{error}_DetailsString");
+			ErrorNumber.Text = string.Format(Localization.Resources.ErrorHeaderString, (int)error);
+			ErrorDescription.Text = Localization.Resources.Get<string>($"Err_{error}String");
+			ErrorDetails.Text = Localization.Resources.Get<string>($"Err_{error}_DetailsString");
 
 			// For reboot errors this replaces the per-error description, and the replaced text is
 			// what a later support request sends.
 			if (Errors.IsReboot(this.Error))
-				ErrorDescription.Text = Resources.ErrorPageRebootRequiredString;
+				ErrorDescription.Text = Localization.Resources.ErrorPageRebootRequiredString;
 		}
 
 		[UsedImplicitly]

@@ -9,6 +9,7 @@ namespace Quaretix.Installer.UI.Pages
         /// Values are explicit so stored or compared numbers keep their meaning if pages are added
         /// or reordered.
         /// </summary>
+        Invalid = -1,
         InstallStart = 0,
         Eula = 1,
         InstallSettings = 2,

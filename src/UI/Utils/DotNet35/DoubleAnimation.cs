@@ -13,7 +13,7 @@ namespace Quaretix.Installer.UI.Utils.DotNet35
         /// <summary>
         /// The ease instance is created through the new() constraint.
         /// </summary>
-        T EaseFunctionInstance;
+        T EaseFunctionInstance = new T();
 
         /// <summary>
         /// Gets the last animated value.
@@ -48,6 +48,16 @@ namespace Quaretix.Installer.UI.Utils.DotNet35
         {
             get { return (double)GetValue(ToProperty); }
             set { SetValue(ToProperty, value); }
+        }
+
+        /// <summary>
+        /// Moves from From to To along the ease function of the clock's progress.
+        /// </summary>
+        protected override double GetCurrentValueCore(double defaultOriginValue, double defaultDestinationValue, AnimationClock animationClock)
+        {
+            double progress = EaseFunctionInstance.Function(animationClock.CurrentProgress ?? 0);
+            LastAnimatedValue = From + (To - From) * progress;
+            return LastAnimatedValue;
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace Quaretix.Installer.UI.Utils.DotNet35
         /// <summary>
         /// The ease function type is chosen by the generic argument.
         /// </summary>
-        T EaseFunctionInstance;
+        T EaseFunctionInstance = new T();
 
         /// <summary>
         /// Identifies the From dependency property.
@@ -42,6 +42,18 @@ namespace Quaretix.Installer.UI.Utils.DotNet35
         {
             get { return (Thickness)GetValue(ToProperty); }
             set { SetValue(ToProperty, value); }
+        }
+
+        /// <summary>
+        /// Moves each side from From to To along the ease function of the clock's progress.
+        /// </summary>
+        protected override Thickness GetCurrentValueCore(Thickness defaultOriginValue, Thickness defaultDestinationValue, AnimationClock animationClock)
+        {
+            double progress = EaseFunctionInstance.Function(animationClock.CurrentProgress ?? 0);
+            return new Thickness(From.Left + (To.Left - From.Left) * progress,
+                                 From.Top + (To.Top - From.Top) * progress,
+                                 From.Right + (To.Right - From.Right) * progress,
+                                 From.Bottom + (To.Bottom - From.Bottom) * progress);
         }
 
         /// <summary>

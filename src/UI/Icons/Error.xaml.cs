@@ -1,0 +1,10 @@
+namespace Quaretix.Installer.UI.Icons
+{
+    public partial class Error
+    {
+        public Error()
+        {
+            InitializeComponent();
+        }
+    }
+}
