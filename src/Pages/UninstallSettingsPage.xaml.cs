@@ -17,7 +17,7 @@ namespace Quaretix.Installer.Pages
         }
 
         /// <summary>
-        /// This handler is not wired in the page markup.
+        /// The page's Back button: returns to the existing-installation choices.
         /// </summary>
         private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
