@@ -32,6 +32,13 @@ namespace Quaretix.Installer
         public void InitPages()
         {
             Pages.AddRange(new BasePage[] {
+                // First in the list is drawn on top: the dialog overlays every other page.
+                new DialogPage(),
+                new InitializationPage(),
+                new ErrorPageNew(),
+                new ErrorPage(),
+                new PageSelectorPage(),
+
                 new InstallStartPage(),
                 new EulaPage(),
 
