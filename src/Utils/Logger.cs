@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using JetBrains.Annotations;
@@ -346,10 +347,10 @@ namespace Quaretix.Installer.Utils
                                 var files = Directory.GetFiles(Constants.CommonQuaretixAppDataPath,
                                                                string.Format(COMPRESSED_LOG_FILE_NAME, "*"));
 
-                                var comressedCount = files.Length;
+                                var comressedCount = files.Count(f => new FileInfo(f).CreationTimeUtc.AddMonths(1) >= DateTime.UtcNow);
 
-                                // Files older than one month are deleted. Among the rest, the
-                                // count drops on each visit, so the first files in directory order
+                                // Files older than one month are deleted and not counted. Among
+                                // the rest, the count drops on each visit, so the first files in directory order
                                 // go first, until at most MAX_LOG_FILE_BACKUPS stay. For example,
                                 // with 8 recent archives the first 3 are deleted.
                                 foreach (var f in files)

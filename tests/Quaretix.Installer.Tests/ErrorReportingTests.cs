@@ -25,19 +25,23 @@ namespace Quaretix.Installer.Tests
                         Logger.Log(message, "TST", Logger.Level.Error);
                     }
 
-                    // Reports are sent from the thread pool; the limit lets the first ten through.
-                    string[] logs = null;
-                    for (var waited = 0; waited < 30000 && logs?.Length != 10; waited += 100)
+                    // Reports are sent from the thread pool (reports of earlier tests may arrive
+                    // too); the limit lets the first ten of this one through.
+                    string SampleOf(string folder) => Path.Combine(folder, ReportingService.SampleFileName);
+                    string[] Reported() => Directory.Exists(store)
+                        ? Directory.GetDirectories(store).Where(folder => File.Exists(SampleOf(folder)) && File.ReadAllText(SampleOf(folder)).Contains(message)).ToArray()
+                        : new string[0];
+                    for (var waited = 0; waited < 30000 && Reported().Count(folder => File.Exists(Path.Combine(folder, "Quaretix.Installer.Log.txt"))) < 10; waited += 100)
                     {
                         Thread.Sleep(100);
-                        logs = Directory.Exists(store) ? Directory.GetFiles(store, "Quaretix.Installer.Log.txt", SearchOption.AllDirectories) : null;
                     }
                     // Time for a report past the limit to arrive, were one sent.
                     Thread.Sleep(1000);
 
-                    Assert.Equal(10, Directory.GetDirectories(store).Length);
-                    Assert.Contains(message, File.ReadAllText(logs[0]));
-                    string sample = File.ReadAllText(Path.Combine(Path.GetDirectoryName(logs[0]), ReportingService.SampleFileName));
+                    string[] reported = Reported();
+                    Assert.Equal(10, reported.Length);
+                    Assert.Contains(message, File.ReadAllText(Path.Combine(reported[0], "Quaretix.Installer.Log.txt")));
+                    string sample = File.ReadAllText(SampleOf(reported[0]));
                     Assert.Contains($"<Message>{message}</Message>", sample);
                     Assert.Contains("<Program>Quaretix.Installer</Program>", sample);
                     Assert.Contains("<Source>TST</Source>", sample);

@@ -49,7 +49,7 @@ namespace Quaretix.Installer.Tests
             foreach (string file in Archives()) File.Delete(file);
             string[] recent = Enumerable.Range(1, 6).Select(i => Archive("recent" + i)).ToArray();
             string[] old = {Archive("old1"), Archive("old2")};
-            try
+            void WriteOld()
             {
                 foreach (string file in old)
                 {
@@ -60,6 +60,10 @@ namespace Quaretix.Installer.Tests
                     File.SetLastWriteTimeUtc(file, twoMonthsAgo);
                     File.SetLastAccessTimeUtc(file, twoMonthsAgo);
                 }
+            }
+            try
+            {
+                WriteOld();
                 File.AppendAllText(LogPath, new string('x', 2 * 1024 * 1024));
                 byte[] bigLog = File.ReadAllBytes(LogPath);
                 SetOncePerProcessFlags(false);
@@ -71,14 +75,18 @@ namespace Quaretix.Installer.Tests
                 using (var unpacked = new MemoryStream())
                 {
                     gzip.CopyTo(unpacked);
-                    Assert.Equal(bigLog, unpacked.ToArray());
+                    // Reports of earlier tests may still log from the thread pool meanwhile.
+                    Assert.Equal(bigLog, unpacked.ToArray().Take(bigLog.Length));
                 }
                 Assert.EndsWith("Big log file has been compressed and saved to " + archive, File.ReadAllLines(LogPath)[0]);
 
+                // Old archives deleted on the way do not count against the five recent ones.
+                WriteOld();
                 foreach (string file in recent) File.WriteAllText(file, "");
                 SetOncePerProcessFlags(false);
-                Logger.Log("Logger test: first write with seven recent archives");
+                Logger.Log("Logger test: first write with two old and seven recent archives");
                 Assert.Equal(5, Archives().Length);
+                Assert.DoesNotContain(Archives(), old.Contains);
             }
             finally
             {
