@@ -45,10 +45,13 @@ namespace ErrorReportingService
         {
             string id = Guid.NewGuid().ToString("N");
             string folder = Directory.CreateDirectory(Path.Combine(_store, id)).FullName;
-            using (FileStream stream = File.Create(Path.Combine(folder, SampleFileName)))
+            // Written aside and moved in, so a reader of the folder never sees half a sample.
+            string written = Path.Combine(folder, SampleFileName + ".part");
+            using (FileStream stream = File.Create(written))
             {
                 new DataContractSerializer(typeof(ErrorSample)).WriteObject(stream, sample);
             }
+            File.Move(written, Path.Combine(folder, SampleFileName));
             return new ReportErrorResponse {SampleId = id};
         }
 
