@@ -349,9 +349,9 @@ namespace Quaretix.Installer.Utils
 
                                 var comressedCount = files.Count(f => new FileInfo(f).CreationTimeUtc.AddMonths(1) >= DateTime.UtcNow);
 
-                                // Files older than one month are deleted and not counted. Among
-                                // the rest, the count drops on each visit, so the first files in
-                                // directory order go first, until at most MAX_LOG_FILE_BACKUPS stay. For example,
+                                // Files older than one month are deleted and not counted. Among the
+                                // rest, the count drops on each visit, so the first files in directory order
+                                // go first, until at most MAX_LOG_FILE_BACKUPS stay. For example,
                                 // with 8 recent archives the first 3 are deleted.
                                 foreach (var f in files)
                                 {
