@@ -1,6 +1,7 @@
 // Replacement for the TinyJson helpers (JSONWriter.ToJson, FromJson<T>) that the installer
-// compiled in: it hands the work on to Newtonsoft.Json.
-using Newtonsoft.Json;
+// compiled in: it hands the work on to the framework's JavaScriptSerializer, so the exe needs no
+// dll to read JSON (a copy with no core beside it reads Ver.json before it can resolve any).
+using System.Web.Script.Serialization;
 
 namespace Quaretix.Installer.Extensions
 {
@@ -8,7 +9,7 @@ namespace Quaretix.Installer.Extensions
     {
         public static string ToJson(this object item)
         {
-            return JsonConvert.SerializeObject(item);
+            return new JavaScriptSerializer().Serialize(item);
         }
     }
 
@@ -16,7 +17,7 @@ namespace Quaretix.Installer.Extensions
     {
         public static T FromJson<T>(this string json)
         {
-            return JsonConvert.DeserializeObject<T>(json);
+            return new JavaScriptSerializer().Deserialize<T>(json);
         }
     }
 }

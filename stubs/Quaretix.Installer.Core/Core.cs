@@ -10,7 +10,10 @@
 //   product.pid there names the process Run started, which counts as the running product;
 // - the version it installs is this assembly's version; install.json in the installation folder
 //   is the installation info; the uninstaller is the installer exe with its dlls and this core,
-//   copied into the installation folder and started with --uninstaller;
+//   copied into the installation folder and started with --uninstaller, and registered in the
+//   user's list of installed apps (HKCU\Software\Microsoft\Windows\CurrentVersion\Uninstall);
+// - Quaretix.Installer.Ver.json under %ProgramData%\Quaretix names the installed core (CorePath),
+//   so that a copy of the exe with no core beside it takes that one;
 // - its own log is Quaretix.Installer.Core.log under %ProgramData%\Quaretix.
 using System;
 using System.Collections.Generic;
@@ -57,9 +60,12 @@ namespace Quaretix.Installer.Core
         private const string CatalogFolder = "Catalog";
         private const string InfoFile = "install.json";
         private const string PidFile = "product.pid";
+        private const string UninstallKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall\Quaretix";
 
         private static readonly string CommonPath =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Quaretix");
+
+        private static readonly string VerFile = Path.Combine(CommonPath, "Quaretix.Installer.Ver.json");
 
         private static readonly object LogLock = new object();
 
@@ -127,8 +133,7 @@ namespace Quaretix.Installer.Core
 
             try
             {
-                string verFile = Path.Combine(CommonPath, "Quaretix.Installer.Ver.json");
-                string corePath = File.Exists(verFile) ? (string)JObject.Parse(File.ReadAllText(verFile))["CorePath"] : null;
+                string corePath = ReadCorePath();
                 if (!string.IsNullOrEmpty(corePath) && File.Exists(corePath) && !SamePath(corePath, _coreFile)
                     && AssemblyName.GetAssemblyName(corePath).Version > _version)
                 {
@@ -413,8 +418,26 @@ namespace Quaretix.Installer.Core
         private Error Uninstall()
         {
             InstallProgressChangedEvent?.Invoke(this, new ProgressChangedEventArgs(true, 0));
-            return Step(FilesInUse, () => Remove(_deleteRegistry, _deleteCatalog, true)) ?? OK;
+            return Step(FilesInUse, () => Remove(_deleteRegistry, _deleteCatalog, true))
+                   ?? Step(FilesInUse, Unregister)
+                   ?? OK;
         }
+
+        /// <summary>
+        /// Deletes the uninstaller's entry, and Ver.json when it names the core that was removed.
+        /// </summary>
+        private void Unregister()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(UninstallKey, false);
+            string corePath = ReadCorePath();
+            if (!string.IsNullOrEmpty(corePath) && SamePath(corePath, Path.Combine(_target, Path.GetFileName(_coreFile))))
+            {
+                File.Delete(VerFile);
+            }
+        }
+
+        private static string ReadCorePath() =>
+            File.Exists(VerFile) ? (string)JObject.Parse(File.ReadAllText(VerFile))["CorePath"] : null;
 
         /// <summary>
         /// Null when the action went through, else the failure, logged.
@@ -501,6 +524,9 @@ namespace Quaretix.Installer.Core
 
         private void Download(string[] files, string temp, long total)
         {
+            // The front end shows whole megabytes; a small payload reads as 1 MB.
+            const long megabyte = 1024 * 1024;
+            long megabytes = (total + megabyte - 1) / megabyte;
             long done = 0;
             var buffer = new byte[4096];
             foreach (string file in files)
@@ -514,7 +540,7 @@ namespace Quaretix.Installer.Core
                     {
                         to.Write(buffer, 0, read);
                         done += read;
-                        DownloadProgressChangedEvent?.Invoke(this, new ProgressChangedEventArgs(false, done * 100.0 / total, done, total));
+                        DownloadProgressChangedEvent?.Invoke(this, new ProgressChangedEventArgs(false, done * 100.0 / total, done * megabytes / total, megabytes));
                     }
                 }
             }
@@ -542,7 +568,8 @@ namespace Quaretix.Installer.Core
         }
 
         /// <summary>
-        /// The running installer exe with the dlls beside it, and this core.
+        /// The running installer exe with the dlls beside it, and this core, registered where
+        /// Windows' list of installed apps reads it.
         /// </summary>
         private void RegisterUninstaller()
         {
@@ -560,10 +587,20 @@ namespace Quaretix.Installer.Core
                     File.Copy(file, destination, true);
                 }
             }
+
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(UninstallKey))
+            {
+                key.SetValue("DisplayName", GetDisplayName());
+                key.SetValue("DisplayVersion", _version.ToString());
+                key.SetValue("InstallLocation", _target);
+                key.SetValue("UninstallString", $"\"{Path.Combine(_target, "Quaretix.Installer.exe")}\" --uninstaller");
+            }
         }
 
         private void WriteInfo()
         {
+            Directory.CreateDirectory(CommonPath);
+            File.WriteAllText(VerFile, JsonConvert.SerializeObject(new { CorePath = Path.Combine(_target, Path.GetFileName(_coreFile)) }));
             File.WriteAllText(Path.Combine(_target, InfoFile), JsonConvert.SerializeObject(new InstallInfo
             {
                 Version = _version.ToString(),

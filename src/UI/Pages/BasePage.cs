@@ -198,8 +198,9 @@ namespace Quaretix.Installer.UI.Pages
                 page.NoButton.Content = captions?.No ?? Localization.Resources.NoString.GetValue();
                 page.CancelButton.Content = captions?.Cancel ?? Localization.Resources.CancelString.GetValue();
                 page.UserCallback = callback;
-                // Removed again in HidePopup; showing a second popup before hiding the first adds
-                // the handler twice and runs the callback twice.
+                // Removed again in HidePopup; taken off first so that a popup shown over another
+                // still runs its callback once.
+                page.DialogHaveResult -= PopupHaveResult;
                 page.DialogHaveResult += PopupHaveResult;
                 page.ShowPage();
                 PageChanged?.Invoke(page, new EventArgs());
