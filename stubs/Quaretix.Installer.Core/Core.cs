@@ -120,6 +120,9 @@ namespace Quaretix.Installer.Core
 
         private string PayloadFolder => Path.Combine(Path.GetDirectoryName(_coreFile), "Product");
 
+        // The copy of this core that an install leaves in the installation folder; Ver.json names it.
+        private string InstalledCoreFile => Path.Combine(_target, Path.GetFileName(_coreFile));
+
         private Error Init()
         {
             // The named mutex exists while a core holds a handle to it, so no thread owns it.
@@ -430,7 +433,7 @@ namespace Quaretix.Installer.Core
         {
             Registry.CurrentUser.DeleteSubKeyTree(UninstallKey, false);
             string corePath = ReadCorePath();
-            if (!string.IsNullOrEmpty(corePath) && SamePath(corePath, Path.Combine(_target, Path.GetFileName(_coreFile))))
+            if (!string.IsNullOrEmpty(corePath) && SamePath(corePath, InstalledCoreFile))
             {
                 File.Delete(VerFile);
             }
@@ -600,7 +603,7 @@ namespace Quaretix.Installer.Core
         private void WriteInfo()
         {
             Directory.CreateDirectory(CommonPath);
-            File.WriteAllText(VerFile, JsonConvert.SerializeObject(new { CorePath = Path.Combine(_target, Path.GetFileName(_coreFile)) }));
+            File.WriteAllText(VerFile, JsonConvert.SerializeObject(new { CorePath = InstalledCoreFile }));
             File.WriteAllText(Path.Combine(_target, InfoFile), JsonConvert.SerializeObject(new InstallInfo
             {
                 Version = _version.ToString(),
