@@ -212,6 +212,7 @@ namespace Quaretix.Installer
                 // Stderr is redirected but never read.
                 p?.WaitForExit();
                 string output = p?.StandardOutput?.ReadToEnd();
+                p?.Dispose();
                 int idx = output?.IndexOf("Addresses:", StringComparison.InvariantCultureIgnoreCase) ?? -1;
                 if (idx >= 0)
                 {

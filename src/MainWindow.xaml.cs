@@ -211,6 +211,7 @@ namespace Quaretix.Installer
                 {
                     ShowClosePrompt();
                     e.Cancel = true;
+                    return;
                 }
             }
 

@@ -25,6 +25,15 @@ namespace Quaretix.Installer.Converters
         /// </summary>
         public void CacheValue(object value)
         {
+            // The document and its styles belong to the thread that builds them, so a call from a
+            // worker is handed to the main window's dispatcher.
+            var uiDispatcher = MainWindow.GetInstance().Dispatcher;
+            if (!uiDispatcher.CheckAccess())
+            {
+                uiDispatcher.Invoke(() => CacheValue(value));
+                return;
+            }
+
             // Styles come from the shared Markdown resource dictionary; a missing key gives a null
             // style.
             var stylesVal = new ResourceDictionary { Source = new Uri("/Markdown/MarkdownStyles.xaml", UriKind.RelativeOrAbsolute) };
@@ -51,8 +60,7 @@ namespace Quaretix.Installer.Converters
 
                 var tmpCache = (FlowDocument) converter.Convert(streadRead.ReadToEnd(), typeof (FlowDocument), null, Thread.CurrentThread.CurrentUICulture);
 
-                // The cache is assigned on the main window's dispatcher, so the document is
-                // published on the UI thread even when this runs on a worker.
+                // The cache is assigned on the main window's dispatcher.
                 var dispatcher = MainWindow.GetInstance().Dispatcher;
                 if (dispatcher == null)
                     return;

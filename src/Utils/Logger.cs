@@ -238,7 +238,7 @@ namespace Quaretix.Installer.Utils
 
         public static void SetBreadcrumb(string category)
         {
-            Breadcrumbs.Add(category);
+            lock (Breadcrumbs) Breadcrumbs.Add(category);
         }
 
         [NotNull]
@@ -263,7 +263,7 @@ namespace Quaretix.Installer.Utils
         public static string GetBreadcrumbs()
         {
             var BreadcrumbsBuilder = new StringBuilder();
-            Breadcrumbs.ForEach((b) => BreadcrumbsBuilder.AppendLine(b));
+            lock (Breadcrumbs) Breadcrumbs.ForEach((b) => BreadcrumbsBuilder.AppendLine(b));
             return BreadcrumbsBuilder.ToString();
         }
 
@@ -385,7 +385,7 @@ namespace Quaretix.Installer.Utils
                             {
                                 using (var sw = new StreamWriter(fs))
                                 {
-                                    sw.WriteLine(entry.ToString());
+                                    sw.WriteLine(entry.ToString(isDebugging));
                                 }
                             }
                             break;

@@ -20,16 +20,18 @@ namespace Quaretix.Installer.UI.Components
             {
                 try
                 {
-                    var key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\DWM");
-                    if (key != null)
+                    using (var key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\DWM"))
                     {
-                        // Throws when the value is missing or not a DWORD; the catch then leaves
-                        // the fallback in place.
-                        long value = (int) key.GetValue("AccentColor");
+                        if (key != null)
+                        {
+                            // Throws when the value is missing or not a DWORD; the catch then
+                            // leaves the fallback in place.
+                            long value = (int) key.GetValue("AccentColor");
 
-                        // The registry value is stored as ABGR, so the bytes are reordered into
-                        // ARGB here.
-                        AccentColor = System.Windows.Media.Color.FromArgb((byte) (value >> 32), (byte) (value), (byte) (value >> 8), (byte) (value >> 16));
+                            // The registry value is stored as ABGR, so the bytes are reordered
+                            // into ARGB here.
+                            AccentColor = System.Windows.Media.Color.FromArgb((byte) (value >> 24), (byte) (value), (byte) (value >> 8), (byte) (value >> 16));
+                        }
                     }
                 }
                 catch {}

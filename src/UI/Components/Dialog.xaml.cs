@@ -36,9 +36,7 @@ namespace Quaretix.Installer.UI.Components
         private static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(Dialog), new FrameworkPropertyMetadata("Header"));
         public object Header
         {
-            // The getter casts to string, so a non-string header object assigned here throws on
-            // read.
-            get { return (string)GetValue(HeaderProperty); }
+            get { return (object)GetValue(HeaderProperty); }
             set { SetValue(HeaderProperty, value); }
         }
 
@@ -165,6 +163,7 @@ namespace Quaretix.Installer.UI.Components
             // Waits with no timeout, so if the main window is not an IDialogWindow this never
             // returns.
             DialogHaveResult.WaitOne();
+            DialogHaveResult.Dispose();
 
             return Result.Result;
         }

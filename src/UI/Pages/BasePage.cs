@@ -309,6 +309,9 @@ namespace Quaretix.Installer.UI.Pages
                 // OK is not an error, so nothing is shown.
                 if (error == Errors.OK) return;
 
+                // A popup is closed first, so that CurrentPage below is the page beneath it.
+                HidePopup();
+
                 var page = AllPages?.FirstOrDefault(f => f is ErrorPageNew) as ErrorPageBase;
                 page?.SetError(error, overrideFatal, callback);
                 // If the error page is already current, only its content changes; PageChanged is

@@ -23,7 +23,7 @@ namespace Quaretix.Installer.UI.Utils
         [DllImport("user32.dll")]
         private static extern IntPtr MonitorFromPoint([In] Point pt, [In] MonitorOptions dwFlags);
         [DllImport("shcore.dll")]
-        private static extern IntPtr GetDpiForMonitor([In] IntPtr hmonitor, [In] DpiType dpiType, out uint dpiX, out uint dpiY);
+        private static extern int GetDpiForMonitor([In] IntPtr hmonitor, [In] DpiType dpiType, out uint dpiX, out uint dpiY);
 
         public static int GetDpi(this Screen screen, DpiType dpiType)
         {
@@ -33,9 +33,9 @@ namespace Quaretix.Installer.UI.Utils
             var mon = MonitorFromPoint(pnt, MonitorOptions.MONITOR_DEFAULTTONEAREST);
             uint dpiX;
             uint dpiY;
-            // GetDpiForMonitor exists only on Windows 8.1 and later. Its result is ignored, and
-            // only the X value is returned.
-            GetDpiForMonitor(mon, dpiType, out dpiX, out dpiY);
+            // GetDpiForMonitor exists only on Windows 8.1 and later. A failure throws, and only the
+            // X value is returned.
+            Marshal.ThrowExceptionForHR(GetDpiForMonitor(mon, dpiType, out dpiX, out dpiY));
             return (int) dpiX;
         }
     }

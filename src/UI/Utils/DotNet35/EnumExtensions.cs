@@ -20,9 +20,8 @@ namespace Quaretix.Installer.UI.Utils.DotNet35
             CheckIsEnum<T>(true);
             long value = Convert.ToInt64(source);
             long check = Convert.ToInt64(flag);
-            // This returns true if any bit of the flag is set, not all of them; a zero flag always
-            // gives false.
-            return (value & check) != 0;
+            // True when every bit of the flag is set, so a zero flag always gives true.
+            return (value & check) == check;
         }
     }
 }
