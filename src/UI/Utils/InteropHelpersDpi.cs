@@ -20,9 +20,9 @@ namespace Quaretix.Installer.UI.Utils
             MONITOR_DEFAULTTONEAREST = 0x00000002
         }
 
-        [DllImport("user32.dll")]
+        [DllImport(InteropHelpers.Libraries.USER32)]
         private static extern IntPtr MonitorFromPoint([In] Point pt, [In] MonitorOptions dwFlags);
-        [DllImport("shcore.dll")]
+        [DllImport(InteropHelpers.Libraries.SHCORE)]
         private static extern int GetDpiForMonitor([In] IntPtr hmonitor, [In] DpiType dpiType, out uint dpiX, out uint dpiY);
 
         public static int GetDpi(this Screen screen, DpiType dpiType)

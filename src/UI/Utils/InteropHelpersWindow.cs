@@ -135,7 +135,7 @@ namespace Quaretix.Installer.UI.Utils
         /// <returns>
         ///     True if the function succeeds. To get extended error information, call GetLastError.
         /// </returns>
-        [DllImport("user32.dll", SetLastError = true)]
+        [DllImport(InteropHelpers.Libraries.USER32, SetLastError = true)]
         public static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, SetWindowPosFlags uFlags);
     }
 }
