@@ -31,14 +31,14 @@ namespace Quaretix.Installer.Utils
       String coreAssemblyPath = CoreHelpers.GetCoreAssemblyPath();
       if (String.IsNullOrEmpty(coreAssemblyPath))
       {
-        Logger.Log($"Assembly resolve {coreAssemblyFilename}: SKIP", "GUII", Logger.Level.Info, false, false, null, 1u);
+        Logger.Log($"Assembly resolve {coreAssemblyFilename}: SKIP", indentLevel: 1);
         return null;
       }
 
       String targetDirectoryName = Path.GetDirectoryName(coreAssemblyPath);
       if (String.IsNullOrEmpty(targetDirectoryName))
       {
-        Logger.Log($"Assembly resolve {coreAssemblyFilename}: Core directory is null", "GUII", Logger.Level.Info, false, false, null, 1u);
+        Logger.Log($"Assembly resolve {coreAssemblyFilename}: Core directory is null", indentLevel: 1);
         return null;
       }
 
@@ -46,18 +46,18 @@ namespace Quaretix.Installer.Utils
       string foundAssemblyFileName = Path.Combine(targetDirectoryName, coreAssemblyFilename);
       if (!File.Exists(foundAssemblyFileName))
       {
-        Logger.Log($"Assembly resolve {coreAssemblyFilename}: NOT FOUND {foundAssemblyFileName}", "GUII", Logger.Level.Error, true, false, null, 1u);
+        Logger.Log($"Assembly resolve {coreAssemblyFilename}: NOT FOUND {foundAssemblyFileName}", level: Logger.Level.Error, doNotReportError: true, indentLevel: 1);
         return null;
       }
 
       try
       {
-        Logger.Log($"Assembly resolve {coreAssemblyFilename}: {foundAssemblyFileName}", "GUII", Logger.Level.Info, false, false, null, 1u);
+        Logger.Log($"Assembly resolve {coreAssemblyFilename}: {foundAssemblyFileName}", indentLevel: 1);
         return RetryLoad(foundAssemblyFileName);
       }
       catch (Exception exception)
       {
-        Logger.Log(new Exception($"Assembly resolve {coreAssemblyFilename}: {exception}"), "GUII", false, false, null, 1u);
+        Logger.Log(new Exception($"Assembly resolve {coreAssemblyFilename}: {exception}"), indentLevel: 1);
         return null;
       }
     }

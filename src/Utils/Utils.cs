@@ -255,8 +255,7 @@ namespace Quaretix.Installer.Utils
                         {
                             Logger.Log("Files in dir: " + (new System.IO.DirectoryInfo(assemblyDir)).GetFiles()
                                                               .Select(f => f.Name)
-                                                              .Aggregate((f, s) => f + ", " + s), "GUII", Logger.Level.Info,
-                                false, false, null, 1u);
+                                                              .Aggregate((f, s) => f + ", " + s), indentLevel: 1);
                         }
                     }
                 }

@@ -197,7 +197,7 @@ namespace Quaretix.Installer.UI.Pages
             }
             catch (Exception ex)
             {
-                Logger.Log(ex, "GUII", false, false, null, 0);
+                Logger.Log(ex);
             }
         }
     }
