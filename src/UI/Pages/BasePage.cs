@@ -363,8 +363,7 @@ namespace Quaretix.Installer.UI.Pages
 
             if (Keyboard.IsKeyDown(Key.LeftShift) && Keyboard.IsKeyDown(Key.S))
             {
-                // -1 is PageNavigationPage.Invalid, the page selector's.
-                Navigate((PageNavigationPage) (-1));
+                Navigate(PageNavigationPage.Invalid);
             }
         }
 
