@@ -110,12 +110,12 @@ namespace Quaretix.Installer.Components
             OpenLicenseText("TinyJson");
         }
 
-        private void SchedulerButton_OnClickButton_Click(object sender, RoutedEventArgs e)
+        private void SchedulerButton_Click(object sender, RoutedEventArgs e)
         {
             OpenLicenseText("Scheduler");
         }
 
-        private void QueryStringButton_OnClickButton_Click(object sender, RoutedEventArgs e)
+        private void QueryStringButton_Click(object sender, RoutedEventArgs e)
         {
             OpenLicenseText("QueryString");
         }

@@ -6,7 +6,7 @@ namespace Quaretix.Installer.Extensions
 {
   static class ExceptionExtensions
   {
-    /// <param name="doNotReportError">If <see cref="Native.ReportError(string)"/> should not be called</param>
+    /// <param name="doNotReportError">If <see cref="ErrorReporting.ReportException"/> should not be called</param>
     public static void Log([NotNull] this Exception exception,
                            bool doNotReportError = false, bool reportOnly = false)
     {

@@ -18,12 +18,12 @@ namespace Quaretix.Installer.Utils
     {
       // The simple assembly name is the part before the first comma of the full display name, and
       // the file name is that plus ".dll".
-      String coreAssemblyFilename = args.Name.Split(',')[0] + ".dll";
+      String assemblyFilename = args.Name.Split(',')[0] + ".dll";
 
       // do not load it again
-      if (coreAssemblyFilename.EndsWith(".resources.dll", StringComparison.InvariantCultureIgnoreCase) ||
-          coreAssemblyFilename.Equals("PresentationUI.Aero2.dll", StringComparison.InvariantCultureIgnoreCase) ||
-          coreAssemblyFilename.Equals("Quaretix.Installer.Core.XmlSerializers.dll", StringComparison.InvariantCultureIgnoreCase))
+      if (assemblyFilename.EndsWith(".resources.dll", StringComparison.InvariantCultureIgnoreCase) ||
+          assemblyFilename.Equals("PresentationUI.Aero2.dll", StringComparison.InvariantCultureIgnoreCase) ||
+          assemblyFilename.Equals("Quaretix.Installer.Core.XmlSerializers.dll", StringComparison.InvariantCultureIgnoreCase))
       {
         return null;
       }
@@ -31,33 +31,33 @@ namespace Quaretix.Installer.Utils
       String coreAssemblyPath = CoreHelpers.GetCoreAssemblyPath();
       if (String.IsNullOrEmpty(coreAssemblyPath))
       {
-        Logger.Log($"Assembly resolve {coreAssemblyFilename}: SKIP", indentLevel: 1);
+        Logger.Log($"Assembly resolve {assemblyFilename}: SKIP", indentLevel: 1);
         return null;
       }
 
       String targetDirectoryName = Path.GetDirectoryName(coreAssemblyPath);
       if (String.IsNullOrEmpty(targetDirectoryName))
       {
-        Logger.Log($"Assembly resolve {coreAssemblyFilename}: Core directory is null", indentLevel: 1);
+        Logger.Log($"Assembly resolve {assemblyFilename}: Core directory is null", indentLevel: 1);
         return null;
       }
 
       // Dependencies are looked up only in the directory of the core assembly.
-      string foundAssemblyFileName = Path.Combine(targetDirectoryName, coreAssemblyFilename);
+      string foundAssemblyFileName = Path.Combine(targetDirectoryName, assemblyFilename);
       if (!File.Exists(foundAssemblyFileName))
       {
-        Logger.Log($"Assembly resolve {coreAssemblyFilename}: NOT FOUND {foundAssemblyFileName}", level: Logger.Level.Error, doNotReportError: true, indentLevel: 1);
+        Logger.Log($"Assembly resolve {assemblyFilename}: NOT FOUND {foundAssemblyFileName}", level: Logger.Level.Error, doNotReportError: true, indentLevel: 1);
         return null;
       }
 
       try
       {
-        Logger.Log($"Assembly resolve {coreAssemblyFilename}: {foundAssemblyFileName}", indentLevel: 1);
+        Logger.Log($"Assembly resolve {assemblyFilename}: {foundAssemblyFileName}", indentLevel: 1);
         return RetryLoad(foundAssemblyFileName);
       }
       catch (Exception exception)
       {
-        Logger.Log(new Exception($"Assembly resolve {coreAssemblyFilename}: {exception}"), indentLevel: 1);
+        Logger.Log(new Exception($"Assembly resolve {assemblyFilename}: {exception}"), indentLevel: 1);
         return null;
       }
     }

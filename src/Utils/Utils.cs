@@ -13,7 +13,7 @@ namespace Quaretix.Installer.Utils
     internal static class Core
     {
         private static System.Reflection.Assembly CoreAssembly;
-        private static ICore cu;
+        private static ICore CoreInstance;
 
         [PublicAPI]
         public static event EventHandler Loaded;
@@ -23,8 +23,8 @@ namespace Quaretix.Installer.Utils
 
         public static ICore Instance
         {
-            get => cu;
-            private set => cu = value;
+            get => CoreInstance;
+            private set => CoreInstance = value;
         }
 
         private static ICore TmpInstance { get; set; }
@@ -503,12 +503,12 @@ namespace Quaretix.Installer.Utils
                 return null;
             }
 
-            if ((Args[idx + 1] == null) || !GuidEx.TryParse(Args[idx + 1], out Guid fileId))
+            if ((Args[idx + 1] == null) || !GuidEx.TryParse(Args[idx + 1], out Guid guid))
             {
                 return null;
             }
 
-            return fileId;
+            return guid;
         }
 
         protected static Language GetLanguage(string parameter)
