@@ -102,9 +102,7 @@ namespace Quaretix.Installer
             if (Keyboard.IsKeyDown(Key.LeftCtrl)
                 && Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.LeftShift) && Keyboard.IsKeyDown(Key.I))
             {
-                Action<DialogHaveResultEventArgs> action = d => { };
-
-                Dialog.Show(action, "Easter egg \uD83E\uDD5A", string.Format("Installer GUID: {0}", Core.Instance?.GetCurrentGuid()),
+                Dialog.Show(d => { }, "Easter egg \uD83E\uDD5A", string.Format("Installer GUID: {0}", Core.Instance?.GetCurrentGuid()),
                     DialogIcon.Information,
                     DialogButton.Ok);
                 
@@ -220,8 +218,7 @@ namespace Quaretix.Installer
 
         private void ButtonAbout_Click(object sender, RoutedEventArgs e)
         {
-            Action<DialogHaveResultEventArgs> action = d => { };
-            Dialog.Show(action, Localization.Resources.AboutString, new AboutDialogContent(), DialogIcon.Information,
+            Dialog.Show(d => { }, Localization.Resources.AboutString, new AboutDialogContent(), DialogIcon.Information,
                 DialogButton.Ok);
         }
 

@@ -141,11 +141,7 @@ namespace Quaretix.Installer.Utils
             }
             if (result != Errors.OK)
             {
-                // A single & is used here; both sides are plain bools, so the result is the same
-                // as with &&.
-                if ((latestException !=
-                     null) &
-                    emptyException)
+                if (latestException != null && emptyException)
                 {
                     ExceptionExtensions.Log(latestException, false, true);
                 }

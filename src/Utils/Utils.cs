@@ -120,7 +120,7 @@ namespace Quaretix.Installer.Utils
                     if (CommandLineArgsBase.Uninstaller)
                     {
                         var restarted = (Application.Current as App)?.RestartUninstaller(true);
-                        if ((restarted == true))
+                        if (restarted == true)
                         {
                             return Errors.NewCoreAvailable;
                         }
@@ -395,8 +395,7 @@ namespace Quaretix.Installer.Utils
             }
             try
             {
-                var x = identifier.Translate(typeof(System.Security.Principal.NTAccount));
-                return x.Value;
+                return identifier.Translate(typeof(System.Security.Principal.NTAccount)).Value;
             }
             catch
             {

@@ -15,7 +15,7 @@ namespace Quaretix.Installer.UI.Components
         {
             // Seeds the fallback colour first so the lookup below always has a value to fall back
             // to.
-            Add("SystemAccentColor", System.Windows.Media.Color.FromRgb(0x89, 0xBA, 0x17));
+            Add("SystemAccentColor", Color.FromRgb(0x89, 0xBA, 0x17));
             if (!AccentColor.HasValue)
             {
                 try
@@ -30,7 +30,7 @@ namespace Quaretix.Installer.UI.Components
 
                             // The registry value is stored as ABGR, so the bytes are reordered
                             // into ARGB here.
-                            AccentColor = System.Windows.Media.Color.FromArgb((byte) (value >> 24), (byte) (value), (byte) (value >> 8), (byte) (value >> 16));
+                            AccentColor = Color.FromArgb((byte) (value >> 24), (byte) value, (byte) (value >> 8), (byte) (value >> 16));
                         }
                     }
                 }

@@ -36,7 +36,7 @@ namespace Quaretix.Installer.UI.Components
         private static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(Dialog), new FrameworkPropertyMetadata("Header"));
         public object Header
         {
-            get { return (object)GetValue(HeaderProperty); }
+            get { return GetValue(HeaderProperty); }
             set { SetValue(HeaderProperty, value); }
         }
 
@@ -44,7 +44,7 @@ namespace Quaretix.Installer.UI.Components
 
         public object DialogContent
         {
-            get { return (object)GetValue(DialogContentProperty); }
+            get { return GetValue(DialogContentProperty); }
             set { SetValue(DialogContentProperty, value); }
         }
 

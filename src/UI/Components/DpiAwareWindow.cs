@@ -198,8 +198,7 @@ namespace Quaretix.Installer.UI.Components
                                   };
                     // One pixel of frame at the bottom is enough for the DWM to draw a shadow
                     // around a borderless window.
-                    var result = DwmExtendFrameIntoClientArea(helper.Handle, ref margins);
-                    return result == 0;
+                    return DwmExtendFrameIntoClientArea(helper.Handle, ref margins) == 0;
                 }
 
                 return false;

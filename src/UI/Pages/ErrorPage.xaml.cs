@@ -165,8 +165,7 @@ namespace Quaretix.Installer.UI.Pages
 		[UsedImplicitly]
 		private void EmailBox_OnSend(object sender, RoutedEventArgs e)
 		{
-			EmailBox box = sender as EmailBox;
-			SendEmailToSupport(box);
+			SendEmailToSupport(sender as EmailBox);
 		}
 
 		[UsedImplicitly]
@@ -178,8 +177,7 @@ namespace Quaretix.Installer.UI.Pages
 			// In WPF, Key.Enter and Key.Return are the same value, so either test matches.
 			if (e.Key == Key.Enter || e.Key == Key.Return)
 			{
-				EmailBox box = sender as EmailBox;
-				SendEmailToSupport(box);
+				SendEmailToSupport(sender as EmailBox);
 			}
 		}
 

@@ -120,11 +120,11 @@ namespace Quaretix.Installer.UI.Pages
             _callback = callback;
             // The header string is a format string that receives the numeric error code, for
             // example "{0}" with error 12 gives "12".
-            ErrorNumber.Text = string.Format((string) Localization.Resources.ErrorHeaderString, (int) error);
-            ErrorDescription.Text = (string) Localization.Resources.Get<string>($"Err_{error}String");
-            ErrorDetails.Text = (string) Localization.Resources.Get<string>($"Err_{error}_DetailsString");
+            ErrorNumber.Text = string.Format(Localization.Resources.ErrorHeaderString, (int) error);
+            ErrorDescription.Text = Localization.Resources.Get<string>($"Err_{error}String");
+            ErrorDetails.Text = Localization.Resources.Get<string>($"Err_{error}_DetailsString");
             // Reboot errors replace their own description with the shared reboot text.
-            if(Errors.IsReboot(Error)) ErrorDescription.Text = (string) Localization.Resources.ErrorPageRebootRequiredString;
+            if(Errors.IsReboot(Error)) ErrorDescription.Text = Localization.Resources.ErrorPageRebootRequiredString;
         }
 
         private void CloseButton_Click(object sender, RoutedEventArgs e)
@@ -136,7 +136,7 @@ namespace Quaretix.Installer.UI.Pages
                 _callback?.Invoke(result);
             }
 
-            if ((FatalError) || (!FatalError && !result.Handled)) Close();
+            if (FatalError || (!FatalError && !result.Handled)) Close();
         }
 
         private void ContinueButton_Click(object sender, RoutedEventArgs e)
