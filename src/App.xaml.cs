@@ -230,8 +230,6 @@ namespace Quaretix.Installer
     {
       if (CommandLineArgsBase.Uninstaller)
       {
-        string execPath = CommandLineArgsBase.ExecutablePath;
-
         // An uninstaller that is already running from its GUID temp folder does not relaunch
         // again, unless forceRestart is set.
         if (RunningFromSubTempDir && !forceRestart)
